@@ -5,7 +5,7 @@ namespace Rendario.LinearAlgebra
     /// <summary>
     /// 使用LU分解完成方程的求解
     /// </summary>
-    static class LU
+    public static class LU
     {
         /// <summary>
         /// 行交换法调整矩阵为主元矩阵
