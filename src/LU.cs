@@ -43,15 +43,17 @@ namespace Rendario.LinearAlgebra
                 expLHS[i] = 1 / maxExp;
             }
             //按行缩放后进行行比较，并更新解 
+            // PM holds M's rows in ID's order, so each search reads only the rows not yet chosen.
+            Matrix PM = new Matrix(M);
             for (int k = 0; k < numRows; k++) 
             {
-                double maxVal = expLHS[k] * Math.Abs(M[k][k]);
+                double maxVal = expLHS[k] * Math.Abs(PM[k][k]);
                 int pivotPoint = k;
                 //选择缩放后绝对值最大的元素所在行作为主元行，
                 //避免过大的解在后续计算中出现
                 for (int i = k; i < numRows; i++) 
                 {
-                    double val = expLHS[i] * Math.Abs(M[i][k]);
+                    double val = expLHS[i] * Math.Abs(PM[i][k]);
                     if (val > maxVal)
                     {
                         maxVal = val;
@@ -62,11 +64,14 @@ namespace Rendario.LinearAlgebra
                 if (k != pivotPoint) 
                 {
                     sign = -sign;
-                    // The swap exchanges ID's row arrays by reference; the temporary keeps the two
-                    // rows distinct.
+                    // The swap exchanges ID's and PM's row arrays by reference; the temporary keeps
+                    // the two rows distinct.
                     Matrix.row tmpDblArray = ID[k];
                     ID[k] = ID[pivotPoint];
                     ID[pivotPoint] =tmpDblArray;
+                    tmpDblArray = PM[k];
+                    PM[k] = PM[pivotPoint];
+                    PM[pivotPoint] = tmpDblArray;
                     expLHS[pivotPoint] = expLHS[k];
                 }
             }

@@ -106,16 +106,22 @@ namespace Rendario.LinearAlgebra.Tests
             var b = V(1, 2, 3, 4);
             Close(b, a * LU.Solve(p, l, u, b));
             Close(I(4), a * LU.Invert(a, p, l, u));
+
+            // The one of the first column lies in the last row.
+            var perm = M(new double[,] { { 0, 1, 0 }, { 0, 0, 1 }, { 1, 0, 0 } });
+            p = new Matrix(3, 3); l = new Matrix(3, 3); u = new Matrix(3, 3);
+            LU.DecomposeLU(perm, p, l, u);
+            Close(V(3, 1, 2), LU.Solve(p, l, u, V(1, 2, 3)));
         }
 
         [Fact]
         public void LuDeterminantCountsRowSwaps()
         {
-            var a = M(new double[,] { { 1, 3, 5 }, { 2, 4, 7 }, { 1, 1, 0 } });
+            var a = M(new double[,] { { 1, 1, 0 }, { 2, 4, 7 }, { 1, 3, 5 } });
             Matrix p = new Matrix(3, 3), l = new Matrix(3, 3), u = new Matrix(3, 3);
             int sign = LU.DecomposeLU(a, p, l, u);
             Assert.Equal(-1, sign);
-            Assert.Equal(4, LU.Det(u, sign), 9);
+            Assert.Equal(-4, LU.Det(u, sign), 9);
         }
 
         [Fact]
