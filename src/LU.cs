@@ -96,7 +96,7 @@ namespace Rendario.LinearAlgebra
             U.ZeroArray();
             var sign = Pivotize(A,P);
             // The factors are of P·A, so Solve must apply P to the right-hand side as well.
-            Matrix B = (P * A) as Matrix;
+            Matrix B = P * A;
             for (int j = 0; j < rows;j++) 
             {
                 L[j][j] = 1d; //lower 矩阵对角线元素设置为1
@@ -198,7 +198,7 @@ namespace Rendario.LinearAlgebra
         public static Vector Solve(Matrix P, Matrix L, Matrix U ,Vector B)
         {
             // P is applied to B first because L·U factors P·A, not A.
-            var y = ForwardSub(L, P *B as Vector);
+            var y = ForwardSub(L, P * B);
             return BackSub(U, y);
         }
 

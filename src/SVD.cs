@@ -197,7 +197,7 @@ namespace Rendario.LinearAlgebra
             }
             // Accumulates the left-hand transformations into a in place, forming U; only min(m, n)
             // columns carry reflections.
-            for (var i = (int)Math.Min(m, n); i >= 1; i--)
+            for (var i = Math.Min(m, n); i >= 1; i--)
             {
                 l = i + 1;
                 g = w[i - 1];
