@@ -102,8 +102,8 @@ namespace Rendario.LinearAlgebra
             {
                 V = new Matrix(n, n);
                 Matrix H = new Matrix(A);
-                var o = new Vector(n);
-                EigenDecomp.orthes(H, V, o, n);
+                var ort = new Vector(n);
+                EigenDecomp.orthes(H, V, ort, n);
                 EigenDecomp.hqr2(H, V, d, e, n);
             }
             EigenDecomp.eigenSort(V, d, e);

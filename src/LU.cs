@@ -20,40 +20,40 @@ namespace Rendario.LinearAlgebra
             int numRows = M.Rows();
             int sign = 1;
             ID.ToIdentity();
-            Vector expLHS = new Vector(numRows);
-            double maxExp;
+            Vector scale = new Vector(numRows);
+            double rowMax;
             for (int i = 0; i < numRows; i++) 
             {
-                maxExp = 0;
+                rowMax = 0;
                 for (int j = 0; j < numRows; j++) 
                 {
                     double m = Math.Abs(M[i][j]);
-                    if (m > maxExp) 
+                    if (m > rowMax) 
                     {
-                        maxExp = m;
+                        rowMax = m;
                     }
                 }
                 //奇异点异常处理，无法求解逆矩阵
-                if (maxExp == 0d)
+                if (rowMax == 0d)
                 {
                     throw new ArithmeticException("Singular matrix");
                 }
                 // Per-row scale factor, e.g. a row (2, -8, 4) gives 1/8 = 0.125, so candidates are
                 // compared relative to their row's largest entry.
-                expLHS[i] = 1 / maxExp;
+                scale[i] = 1 / rowMax;
             }
             //按行缩放后进行行比较，并更新解 
             // PM holds M's rows in ID's order, so each search reads only the rows not yet chosen.
             Matrix PM = new Matrix(M);
             for (int k = 0; k < numRows; k++) 
             {
-                double maxVal = expLHS[k] * Math.Abs(PM[k][k]);
+                double maxVal = scale[k] * Math.Abs(PM[k][k]);
                 int pivotPoint = k;
                 //选择缩放后绝对值最大的元素所在行作为主元行，
                 //避免过大的解在后续计算中出现
                 for (int i = k; i < numRows; i++) 
                 {
-                    double val = expLHS[i] * Math.Abs(PM[i][k]);
+                    double val = scale[i] * Math.Abs(PM[i][k]);
                     if (val > maxVal)
                     {
                         maxVal = val;
@@ -66,13 +66,13 @@ namespace Rendario.LinearAlgebra
                     sign = -sign;
                     // The swap exchanges ID's and PM's row arrays by reference; the temporary keeps
                     // the two rows distinct.
-                    Matrix.row tmpDblArray = ID[k];
+                    Matrix.row tmpRow = ID[k];
                     ID[k] = ID[pivotPoint];
-                    ID[pivotPoint] =tmpDblArray;
-                    tmpDblArray = PM[k];
+                    ID[pivotPoint] =tmpRow;
+                    tmpRow = PM[k];
                     PM[k] = PM[pivotPoint];
-                    PM[pivotPoint] = tmpDblArray;
-                    expLHS[pivotPoint] = expLHS[k];
+                    PM[pivotPoint] = tmpRow;
+                    scale[pivotPoint] = scale[k];
                 }
             }
             return sign;
